@@ -15,7 +15,7 @@ namespace MarkScanSetting
     public partial class formMarkScanSetting : Form
     {
         private string version = "2.1";
-        private string BaseUrl = "https://setup.example/";
+        private string BaseUrl = Environment.GetEnvironmentVariable("MARKSCAN_BASEURL") ?? "https://setup.example/";
         private int CurrentBuild;
         private int DatabeseBuild;
 
