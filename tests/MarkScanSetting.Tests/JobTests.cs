@@ -21,8 +21,8 @@ namespace MarkScanSetting.Tests
             public void Dispose() => holder.Kill();
         }
 
-        static readonly string Build = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..",
-            "src", "MarkScanSetting", "bin", new DirectoryInfo(AppContext.BaseDirectory).Parent.Name, "net48"));
+        static readonly string Root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", ".."));
+        static readonly string Build = Path.Combine(Root, "src", "MarkScanSetting", "bin", new DirectoryInfo(AppContext.BaseDirectory).Parent.Name, "net48");
         const string InstallPath = "c:\\MarkScan\\MarkScan2\\";
 
         readonly string Work = Directory.CreateTempSubdirectory("markscan").FullName;
@@ -39,7 +39,7 @@ namespace MarkScanSetting.Tests
             listener.Start();
             Port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            string router = Path.GetFullPath(Path.Combine(Build, "..", "..", "..", "..", "..", "stubs", "setup-server.php"));
+            string router = Path.Combine(Root, "stubs", "setup-server.php");
             Server = Process.Start(new ProcessStartInfo("php", $"-S 127.0.0.1:{Port} -t doc \"{router}\"") { WorkingDirectory = Work, RedirectStandardError = true });
             for (int i = 0; i < 50 && !Connects(); i++) Thread.Sleep(100);
         }
@@ -64,8 +64,7 @@ namespace MarkScanSetting.Tests
 
         void Installed(string fileVersion)
         {
-            string source = Path.Combine(Work, "version.cs");
-            File.WriteAllText(source, $"[assembly: System.Reflection.AssemblyFileVersion(\"{fileVersion}\")] class P {{ static void Main() {{ }} }}");
+            File.WriteAllText(Path.Combine(Work, "version.cs"), $"[assembly: System.Reflection.AssemblyFileVersion(\"{fileVersion}\")] class P {{ static void Main() {{ }} }}");
             Run("mcs", $"-out:\"{InstallPath}MarkScan2.exe\" version.cs").WaitForExit();
         }
 
