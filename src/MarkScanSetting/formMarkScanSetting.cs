@@ -17,7 +17,7 @@ namespace MarkScanSetting
         private string version = "2.1";
         private string BaseUrl = Environment.GetEnvironmentVariable("MARKSCAN_BASEURL") ?? "https://setup.example/";
         private int CurrentBuild;
-        private int DatabeseBuild;
+        private int DatabaseBuild;
 
         private string InstallPath;
         private string TempPath;
@@ -238,7 +238,7 @@ namespace MarkScanSetting
             {
                 string url = BaseUrl + "dbjob.php?job=getBuild&version=" + version;
                 string html = GetHtmlSource(url);
-                if (!int.TryParse(getValue(html, "build"), out DatabeseBuild))
+                if (!int.TryParse(getValue(html, "build"), out DatabaseBuild))
                 {
                     MessageBox.Show("インターネットにアクセスできません。");
                     Application.Exit();
@@ -260,9 +260,9 @@ namespace MarkScanSetting
                 radioUpdate.Enabled = false;
                 radioUnInstall.Enabled = false;
             }
-            else if (CurrentBuild < DatabeseBuild)
+            else if (CurrentBuild < DatabaseBuild)
             {
-                radioUpdate.Text = "アップデート（build:" + CurrentBuild.ToString() + " => build:" + DatabeseBuild.ToString() + "）";
+                radioUpdate.Text = "アップデート（build:" + CurrentBuild.ToString() + " => build:" + DatabaseBuild.ToString() + "）";
                 radioUpdate.Checked = true;
                 radioInstall.Enabled = false;
                 radioUpdate.Enabled = true;
@@ -362,7 +362,7 @@ namespace MarkScanSetting
                     Directory.Delete(InstallPath, true);
                 }
 
-                string url = BaseUrl + "Archive/" + version.Replace(".", "_") + "_" + DatabeseBuild.ToString() + "_MarkScan.zip";
+                string url = BaseUrl + "Archive/" + version.Replace(".", "_") + "_" + DatabaseBuild.ToString() + "_MarkScan.zip";
                 wc.DownloadFile(url, TempPath + "MarkScan.zip");
                 ZipFile.ExtractToDirectory(TempPath + "MarkScan.zip", InstallPath, Encoding.GetEncoding("shift_jis"));
 
@@ -440,7 +440,7 @@ namespace MarkScanSetting
                     Directory.Delete(InstallPath + "Temp\\", true);
                 }
 
-                string url = BaseUrl + "Archive/" + version.Replace(".", "_") + "_" + DatabeseBuild.ToString() + "_MarkScan.zip";
+                string url = BaseUrl + "Archive/" + version.Replace(".", "_") + "_" + DatabaseBuild.ToString() + "_MarkScan.zip";
                 wc.DownloadFile(url, TempPath + "MarkScan.zip");
                 ZipFile.ExtractToDirectory(TempPath + "MarkScan.zip", InstallPath + "Temp\\", Encoding.GetEncoding("shift_jis"));
                 if (Directory.Exists(TempPath))
