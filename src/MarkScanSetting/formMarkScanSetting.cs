@@ -408,16 +408,16 @@ namespace MarkScanSetting
                 string UninstallString = InstallPath + Path.GetFileName(Application.ExecutablePath) + " /uninstall";
 
                 RegistryKey hklmRKey = Registry.LocalMachine;
-                RegistryKey rk1 = hklmRKey.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\");
-                RegistryKey rkMarkScan2 = rk1.CreateSubKey(InstallMarkScanName);
-                rkMarkScan2.SetValue("DisplayIcon", DisplayIcon);
-                rkMarkScan2.SetValue("DisplayName", DisplayName);
-                rkMarkScan2.SetValue("DisplayVersion", DisplayVersion);
-                rkMarkScan2.SetValue("Language", Language, RegistryValueKind.DWord);
-                rkMarkScan2.SetValue("Publisher", Publisher);
-                rkMarkScan2.SetValue("UninstallPath", UninstallPath);
-                rkMarkScan2.SetValue("UninstallString", UninstallString);
-                rkMarkScan2.Close();
+                RegistryKey rkUninstall = hklmRKey.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\");
+                RegistryKey rkMarkScan = rkUninstall.CreateSubKey(InstallMarkScanName);
+                rkMarkScan.SetValue("DisplayIcon", DisplayIcon);
+                rkMarkScan.SetValue("DisplayName", DisplayName);
+                rkMarkScan.SetValue("DisplayVersion", DisplayVersion);
+                rkMarkScan.SetValue("Language", Language, RegistryValueKind.DWord);
+                rkMarkScan.SetValue("Publisher", Publisher);
+                rkMarkScan.SetValue("UninstallPath", UninstallPath);
+                rkMarkScan.SetValue("UninstallString", UninstallString);
+                rkMarkScan.Close();
 
                 // セコニックのUSBドライバーをインストールする
                 if (InstallSekonicUsbDriver == 1)
@@ -470,8 +470,8 @@ namespace MarkScanSetting
                 try
                 {
                     RegistryKey hklmRKey = Registry.LocalMachine;
-                    RegistryKey rk1 = hklmRKey.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\");
-                    rk1.DeleteSubKey(InstallMarkScanName);
+                    RegistryKey rkUninstall = hklmRKey.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\");
+                    rkUninstall.DeleteSubKey(InstallMarkScanName);
                 }
                 catch { }
 
