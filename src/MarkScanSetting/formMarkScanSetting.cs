@@ -88,7 +88,7 @@ namespace MarkScanSetting
             string exe = Application.ExecutablePath;
             if (Path.GetFileName(exe).ToLower() == "markscansetting2.exe")
             {
-            version = "2.1";
+                version = "2.1";
                 MarkScanExeName = "MarkScan2.exe";
                 MarkBuilderExeName = "MarkBuilder2.exe";
                 InstallPath += "MarkScan2\\";
@@ -99,7 +99,7 @@ namespace MarkScanSetting
             }
             else if (Path.GetFileName(exe).ToLower() == "markscansetting3.exe")
             {
-            version = "3.1";
+                version = "3.1";
                 MarkScanExeName = "MarkScan3.exe";
                 MarkBuilderExeName = "MarkBuilder3.exe";
                 InstallPath += "MarkScan3\\";
@@ -110,7 +110,7 @@ namespace MarkScanSetting
             }
             else if (Path.GetFileName(exe).ToLower() == "markscansetting4.exe")
             {
-            version = "4.1";
+                version = "4.1";
                 MarkScanExeName = "MarkScan4.exe";
                 MarkBuilderExeName = "MarkBuilder4.exe";
                 InstallPath += "MarkScan4\\";
@@ -121,7 +121,7 @@ namespace MarkScanSetting
             }
             else if (Path.GetFileName(exe).ToLower() == "markscansetting5.exe")
             {
-            version = "5.1";
+                version = "5.1";
                 MarkScanExeName = "MarkScan5.exe";
                 MarkBuilderExeName = "MarkBuilder5.exe";
                 InstallPath += "MarkScan5\\";
@@ -132,7 +132,7 @@ namespace MarkScanSetting
             }
             else if (Path.GetFileName(exe).ToLower() == "markscansetting6.exe")
             {
-            version = "6.1";
+                version = "6.1";
                 MarkScanExeName = "MarkScan6.exe";
                 MarkBuilderExeName = "MarkBuilder6.exe";
                 InstallPath += "MarkScan6\\";
