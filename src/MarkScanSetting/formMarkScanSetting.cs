@@ -37,9 +37,9 @@ namespace MarkScanSetting
 
         private string GetHtmlSource(string url)
         {
-            var request = (HttpWebRequest)WebRequest.Create(url);
+            var request = WebRequest.Create(url);
             string html = "";
-            using (var response = (HttpWebResponse)request.GetResponse())
+            using (var response = request.GetResponse())
             using (var stream = response.GetResponseStream())
             using (var sr = new System.IO.StreamReader(stream, Encoding.UTF8))
             {
